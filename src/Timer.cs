@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class Timer : UnityEngine.MonoBehaviour
+{
+	private void Update()
+	{
+		if (this.myTimer > 0f)
+		{
+			this.myTimer -= UnityEngine.Time.deltaTime;
+			// This splits the remaining time into minutes and seconds. For example, 75.4 displays
+			// as 1:15.
+			int num = UnityEngine.Mathf.FloorToInt(this.myTimer / 60f);
+			int num2 = UnityEngine.Mathf.FloorToInt(this.myTimer - (float)(num * 60));
+			string text = string.Format("{0:0}:{1:00}", num, num2);
+			this.myLabel.text = text;
+		}
+		// The menu closes once the time runs out, including when the timer starts at 0.
+		if (this.myTimer <= 0f)
+		{
+			this.Menu.SetActive(false);
+		}
+	}
+
+	private void Start()
+	{
+		// At start, pointTime is added on top of the inspector value, so the defaults give 35 s.
+		this.myTimer += this.pointTime;
+		UnityEngine.Debug.Log("+ 15 sec");
+	}
+
+	public UnityEngine.GameObject point;
+
+	public UILabel myLabel;
+
+	public UnityEngine.GameObject Menu;
+
+	public float myTimer = 20f;
+
+	public float pointTime = 15f;
+}
