@@ -7,8 +7,6 @@ using SimpleJSON;
 using PlayFab;
 using PlayFab.ClientModels;
 using System.Text;
-using Facebook;
-using PlayFab.Json;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;
 public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
