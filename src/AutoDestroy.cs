@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour {
+	void Update () {
+		if (!GetComponent<AudioSource>().isPlaying) {
+			Destroy(gameObject);
+		}
+	}
+}

@@ -1,0 +1,2 @@
+public class BallView : ModeView<BallView> {
+}

@@ -1,0 +1,3 @@
+public class BombView : ModeView<BombView> {
+	public PhotonPlayer bombOwner;
+}

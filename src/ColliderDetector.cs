@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ColliderDetector : MonoBehaviour {
+	public PhotonView photonView {
+		get { return GetComponentInParent<PhotonView>(); }
+	}
+}

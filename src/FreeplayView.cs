@@ -1,0 +1,3 @@
+public class FreeplayView : ModeView<FreeplayView> {
+	public float maxfuel;
+}

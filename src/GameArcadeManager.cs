@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GameArcadeManager : ModeView<GameArcadeManager> {
+	public Transform pathGroup;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MobileArrowCarController : CarController {
+	public GUITexture steerLeftButton;
+	public GUITexture steerRightButton;
+}

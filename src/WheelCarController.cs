@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WheelCarController : CarController {
+	public GUITexture wheelButton;
+	public Camera cam;
+}
