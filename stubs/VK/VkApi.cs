@@ -21,7 +21,7 @@ namespace com.playGenesis.VkUnityPlugin
 		public static VKToken currentToken;
 		public static readonly List<byte[]> photos = new List<byte[]>();
 		public static readonly List<VkPost> posts = new List<VkPost>();
-		const string uploadUrl = "https://pu.vk.com/upload.php";
+		const string uploadUrl = "upload://wall-photos";
 
 		public bool isUserLoggedIn { get { return currentToken != null; } }
 
