@@ -6,7 +6,7 @@ public class Timer : UnityEngine.MonoBehaviour
 	{
 		if (this.myTimer > 0f)
 		{
-			this.myTimer -= UnityEngine.Time.deltaTime;
+			this.myTimer = UnityEngine.Mathf.Max(this.myTimer - UnityEngine.Time.deltaTime, 0f);
 			// This splits the remaining time into minutes and seconds. For example, 75.4 displays
 			// as 1:15.
 			int num = UnityEngine.Mathf.FloorToInt(this.myTimer / 60f);
