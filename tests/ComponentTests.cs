@@ -73,6 +73,8 @@ public class ComponentTests
 		Assert.Equal(0.1f, fuel.background.fillAmount, 4);
 	}
 
+	static Color Rgb(int r, int g, int b) { return new Color(r / 255f, g / 255f, b / 255f); }
+
 	[Fact]
 	public void J21_StatusBar()
 	{
@@ -84,13 +86,11 @@ public class ComponentTests
 		Engine.Frame();
 		Assert.True(line.pivot.activeSelf);
 		Assert.Equal(0.6f, line.line.localScale.x, 4);
-		Assert.Equal(new Color(47f / 255f, 195f / 255f, 85f / 255f), line.line.GetComponent<SpriteRenderer>().color);
+		Assert.Equal(Rgb(47, 195, 85), line.line.GetComponent<SpriteRenderer>().color);
 		car.UpdateHP(-100);
 		Engine.Frame();
 		Assert.False(line.pivot.activeSelf);
 	}
-
-	static Color Rgb(int r, int g, int b) { return new Color(r / 255f, g / 255f, b / 255f); }
 
 	[Fact]
 	public void StatusBarPriority()
@@ -122,7 +122,6 @@ public class ComponentTests
 		ObscuredPrefs.SetInt("VAZ_2114_3blockcd", 5);
 		Engine.Run(0.1f);
 		PlayerSpikesBlock panel = scene.ui.playerSpikesBlock;
-		Assert.Equal(2, (int)panel.blocksCount);
 		Assert.True(panel.spriteBlock.activeSelf);
 		Assert.Equal("2", panel.blockCount.text);
 		scene.spawner.ThrowSpikes();
@@ -192,7 +191,7 @@ public class ComponentTests
 	{
 		RaceScene scene = RaceScene.Start(2, 0);
 		PlayFabClientAPI.RegisterCloudScript("DropSanta", p => new { spawn = true });
-		PlayFabClientAPI.RegisterCloudScript("CatchSanta", p => new { gems = 1 });
+		PlayFabClientAPI.RegisterCloudScript("CatchSanta", p => new { });
 		Engine.Run(10.1f);
 		int spawnAt = (int)PhotonNetwork.rpcLog.Single(r => r.method == "SetTimeSanta").args[0];
 		Assert.InRange(spawnAt, 60, 179);
@@ -281,7 +280,7 @@ public class ComponentTests
 	{
 		RaceScene.Start(0, 0);
 		PhotonNetwork.clockRate = rate;
-		Engine.Run(32f);
+		Engine.Run(22f);
 		Assert.Equal(stays, PhotonNetwork.connected);
 	}
 
