@@ -12,6 +12,7 @@ namespace UnityEngine
 		static List<Invocation> invokes = new List<Invocation>();
 		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		public static List<Exception> errors = new List<Exception>();
+		internal static List<Component> doomed = new List<Component>();
 		public static event Action FrameEnded;
 
 		class Invocation
@@ -26,6 +27,7 @@ namespace UnityEngine
 		{
 			all.Clear();
 			invokes.Clear();
+			doomed.Clear();
 			errors.Clear();
 			Time.Reset();
 			PlayerPrefs.DeleteAll();
@@ -91,6 +93,11 @@ namespace UnityEngine
 					Call(i.behaviour, i.method);
 				}
 			}
+			foreach (Component c in doomed) {
+				c.destroyed = true;
+				c.gameObject.components.Remove(c);
+			}
+			doomed.Clear();
 			all.RemoveAll(c => c.destroyed);
 			FrameEnded?.Invoke();
 		}

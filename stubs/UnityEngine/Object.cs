@@ -44,8 +44,7 @@ namespace UnityEngine
 					}
 				}
 			} else if (o is Component c && !(o is Transform)) {
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
+				Engine.doomed.Add(c);
 			} else {
 				o.destroyed = true;
 			}
