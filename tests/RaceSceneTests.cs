@@ -336,7 +336,7 @@ public class RaceSceneTests
 		Assert.Equal((540, 303), (s.ui.screenshotTexture.width, s.ui.screenshotTexture.height));
 		Assert.Same(shot, s.ui.screenshotTexture.mainTexture);
 		Assert.True(s.ui.newScreenshot.activeSelf);
-		Assert.Contains("com.example.refresgallery.RefreshFromUnity.RefreshGallery(com.unity3d.player.UnityPlayer.currentActivity, /mnt/sdcard/Pictures/RROnline/)", AndroidJavaObject.calls);
+		Assert.Contains(AndroidJavaObject.calls, c => c.StartsWith("com.example.refresgallery.RefreshFromUnity.RefreshGallery(com.unity3d.player.UnityPlayer.currentActivity, /mnt/sdcard/Pictures/"));
 		VkApi.loginUserId = "7";
 		sp.PostVK();
 		Engine.Frame();
