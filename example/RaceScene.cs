@@ -42,16 +42,15 @@ public class RaceScene
 		SceneManager.LoadScene("Race");
 
 		for (int i = 0; i < CarSpawner.carPrefabs.Length; i++) {
-			Resources.Register(CarSpawner.carPrefabs[i], CarPrefab(CarSpawner.carPrefabs[i], i));
+			CarPrefab(CarSpawner.carPrefabs[i], i);
 		}
-		Resources.Register("Game/Crown", new GameObject("Crown"));
-		Resources.Register("Game/Bomb", new GameObject("Bomb"));
-		Resources.Register("Game/Flame", Add<ParticleSystem>(new GameObject("Flame")).gameObject);
-		Resources.Register("Minigun", WeaponPrefab("Minigun"));
-		Resources.Register("Rocketlauncher", WeaponPrefab("Rocketlauncher"));
-		GameObject block = new GameObject("Block");
+		Prefab("Game/Crown", "Crown");
+		Prefab("Game/Bomb", "Bomb");
+		Add<ParticleSystem>(Prefab("Game/Flame", "Flame"));
+		WeaponPrefab("Minigun");
+		WeaponPrefab("Rocketlauncher");
+		GameObject block = Prefab("Block");
 		block.layer = LayerMask.NameToLayer("Block");
-		Resources.Register("Block", block);
 		Add<PhotonView>(block);
 		Add<BoxCollider>(block);
 
@@ -68,6 +67,14 @@ public class RaceScene
 		var scene = new RaceScene { mode = mode };
 		scene.Build();
 		return scene;
+	}
+
+	// A prefab: an asset off the scene, served by Resources under its path.
+	static GameObject Prefab(string path, string name = null)
+	{
+		var go = new GameObject(name ?? path);
+		Resources.Register(path, go);
+		return go;
 	}
 
 	static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
@@ -90,18 +97,15 @@ public class RaceScene
 		return go;
 	}
 
-	static GameObject WeaponPrefab(string name)
+	static void WeaponPrefab(string name)
 	{
-		var go = new GameObject(name);
-		Resources.Register(name, go);
+		GameObject go = Prefab(name);
 		Add<Weapon>(go).movingPart = Child(go, "barrel");
-		return go;
 	}
 
-	static GameObject CarPrefab(string name, int id)
+	static void CarPrefab(string name, int id)
 	{
-		var car = new GameObject(name);
-		Resources.Register(name, car);
+		GameObject car = Prefab(name);
 		Add<Rigidbody>(car).mass = 1200f;
 		CarSkin skin = Add<CarSkin>(car);
 		Axles axles = Add<Axles>(car);
@@ -170,21 +174,18 @@ public class RaceScene
 		lerp.myBomb = Child(car, "bomb", new Vector3(0f, 1.6f, 0f));
 		lerp.minigunPos = Child(car, "minigun", new Vector3(0f, 1.5f, 0.5f)).transform;
 		lerp.policeFlash = Child<Animation>(car, "policeFlash");
-		return car;
 	}
 
 	static GameObject LabelPrefab()
 	{
-		var label = new GameObject("PlayerName");
-		Resources.Register("PlayerName", label);
+		GameObject label = Prefab("PlayerName");
 		Add<TextMesh>(label);
 		return label;
 	}
 
 	static GameObject LinePrefab()
 	{
-		var go = new GameObject("PlayerLine");
-		Resources.Register("PlayerLine", go);
+		GameObject go = Prefab("PlayerLine");
 		PlayerLine line = Add<PlayerLine>(go);
 		line.pivot = Child(go, "pivot");
 		line.wanted = Child(go, "wanted");
@@ -194,8 +195,7 @@ public class RaceScene
 
 	static GameObject SpikesPrefab()
 	{
-		var go = new GameObject("Spikes");
-		Resources.Register("Spikes", go);
+		GameObject go = Prefab("Spikes");
 		Add<Spikes>(go);
 		Add<BoxCollider>(go).isTrigger = true;
 		return go;
@@ -322,11 +322,9 @@ public class RaceScene
 			Add<BallView>(view);
 		} else {
 			CarnageView carnage = Add<CarnageView>(view);
-			carnage.carOnFireParticle = new GameObject("CarOnFire");
-			Resources.Register("CarOnFire", carnage.carOnFireParticle);
+			carnage.carOnFireParticle = Prefab("CarOnFire");
 			Add<ParticleSystem>(carnage.carOnFireParticle);
-			carnage.bulletSparks = new GameObject("BulletSparks");
-			Resources.Register("BulletSparks", carnage.bulletSparks);
+			carnage.bulletSparks = Prefab("BulletSparks");
 			Add<ParticleSystem>(carnage.bulletSparks);
 			carnage.minigunHitSound = new AudioClip("minigunHit", 0.4f);
 		}
