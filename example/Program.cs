@@ -29,6 +29,10 @@ public static class Program
 		foreach (LerpCar c in scene.Cars()) {
 			Console.WriteLine("mode view car: {0} of {1}", c.name, c.photonView.owner.name);
 		}
+		if (mode == 2 || mode == 3) {
+			PhotonPlayer holder = mode == 2 ? CrownView.instance.crownOwner : BombView.instance.bombOwner;
+			Console.WriteLine("holder: {0}, ended: {1}", holder.name, mode == 2 ? CrownView.instance.ended : BombView.instance.ended);
+		}
 		foreach (PhotonPlayer p in PhotonNetwork.playerList) {
 			Console.WriteLine("score: {0} {1}", p.name, p.GetScore());
 		}

@@ -439,10 +439,9 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			// In mode 2 the crown holder is never flip-recovered by the timer, though falling
 			// below fallBelow still moves it.
 			if(time > respTime){
-				if(((int)PhotonNetwork.room.customProperties["mode"]) == 2 && (bool)clone.GetComponent<LerpCar>().myCrown.activeSelf){
-					return;
+				if(!(((int)PhotonNetwork.room.customProperties["mode"]) == 2 && (bool)clone.GetComponent<LerpCar>().myCrown.activeSelf)){
+					Respawn();
 				}
-				Respawn();
 			}
 			
 			if(_cloneRigidbody.position.y < fallBelow){

@@ -36,11 +36,34 @@ public class ModeView<T> : Photon.MonoBehaviour where T : ModeView<T> {
 			}
 		}
 		GameObject clone = CarSpawner.instance.clone;
+		if (PhotonNetwork.isMasterClient && !CarSpawner.instance.gameStarted) {
+			RoundStarted();
+		}
 		CarSpawner.instance.gameStarted = true;
 		clone.GetComponent<MobileArrowCarController>().gameStarted = true;
 		clone.GetComponent<MobileCarController>().gameStarted = true;
 		clone.GetComponent<WheelCarController>().gameStarted = true;
 		clone.GetComponent<PhotonCarConroller>().gameStarted = true;
+	}
+
+	protected virtual void RoundStarted () {
+	}
+
+	// The master client hands the crown or bomb to one player of the room, on every client alike.
+	protected void GiveToOne (string rpc) {
+		PhotonPlayer[] players = PhotonNetwork.playerList;
+		photonView.RPC(rpc, PhotonTargets.AllBuffered, players[Random.Range(0, players.Length)]);
+	}
+
+	// Only the holder's car shows the mark, and it adds each frame to its time with the crown or bomb.
+	protected void CountHolder (PhotonPlayer holder, System.Func<LerpCar, GameObject> mark) {
+		foreach (LerpCar car in listCars) {
+			bool holds = car.photonView.owner == holder;
+			mark(car).SetActive(holds);
+			if (holds) {
+				car.timeWithCrown += Time.deltaTime;
+			}
+		}
 	}
 
 	[PunRPC]

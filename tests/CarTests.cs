@@ -189,12 +189,17 @@ public class CarTests : IDisposable
 		Join(mode);
 		Go();
 		Func<bool> ended = () => mode == 2 ? CrownView.instance.ended : BombView.instance.ended;
-		rival.timeWithCrown = 125f;
-		Engine.Frame();
+		Func<LerpCar, GameObject> mark = c => mode == 2 ? c.myCrown : c.myBomb;
+		LerpCar holder = s.Cars().Single(c => mark(c).activeSelf);
+		Assert.Equal(PhotonTargets.AllBuffered, Sent(mode == 2 ? "GiveCrown" : "GiveBomb").targets);
+		// Its own client ends the round at 120 s; a remote holder's end is seen here at 130 s.
+		float limit = holder == me ? 120f : 130f;
+		Engine.Run(limit - 0.1f);
 		Assert.False(ended());
-		me.timeWithCrown = 120f;
-		Engine.Frame();
+		Engine.Run(0.2f);
 		Assert.True(ended());
+		Assert.Equal(limit, holder.timeWithCrown, 0);
+		Assert.Equal(0f, s.Cars().Single(c => c != holder).timeWithCrown);
 		Assert.Equal(PhotonTargets.All, Sent("End").targets);
 	}
 

@@ -157,12 +157,14 @@ public class RaceSceneTests
 	public void Recovery_LongerOnMap6_NeverForCrownHolder(int mode, int map)
 	{
 		Go(mode, map: map);
-		car.GetComponent<LerpCar>().myCrown.SetActive(mode == 2);
 		Tilt(90f);
 		Engine.Run(4.1f);
 		Assert.Equal(90f, car.transform.eulerAngles.z, 3);
 		Engine.Run(4f);
 		Assert.Equal(mode == 2, car.transform.eulerAngles.z > 1f);
+		car.transform.position = new Vector3(0f, sp.fallBelow - 1f, 0f);
+		Engine.Frame();
+		Assert.Equal(sp.resetPosition + new Vector3(0f, 0.1f, 0f), car.transform.position);
 	}
 
 	[Fact]
@@ -358,7 +360,6 @@ public class RaceSceneTests
 		sp.DontExit();
 		Assert.True(!s.ui.exitMenu.activeSelf && s.ui.controller.activeSelf);
 
-		BombView.instance.bombOwner = PhotonNetwork.player;
 		ObscuredPrefs.SetFloat("interstitialChance", 1f);
 		Appodeal.cache(Appodeal.INTERSTITIAL);
 		sp.ExitGame();
@@ -376,7 +377,6 @@ public class RaceSceneTests
 	{
 		Go(3);
 		P("exitmode3", 2);
-		BombView.instance.bombOwner = PhotonNetwork.player;
 		sp.ExitGame();
 		Assert.Equal(90, (DateTime.FromBinary(ObscuredPrefs.GetLong("cooldownmode3")) - DateTime.Now).TotalSeconds, 0);
 		Assert.Equal(1, (DateTime.FromBinary(ObscuredPrefs.GetLong("resetmode3")) - DateTime.Now).TotalDays, 0);
