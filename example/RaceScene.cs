@@ -140,8 +140,9 @@ public class RaceScene
 		skin.defaultClearance = 0.3f;
 		skin.obscuredSelectedSkin = id.ToString();
 		skin.obscuredSkinPrefix = name + "_";
-		skin.skins = new CarSkin.Skin[2];
-		for (int i = 0; i < 2; i++) {
+		// Five liveries, so that each police livery of Menu.IsCop exists.
+		skin.skins = new CarSkin.Skin[5];
+		for (int i = 0; i < 5; i++) {
 			GameObject look = Child(body, "skin" + i);
 			look.SetActive(false);
 			Plates plates = Child<Plates>(look, "plates");

@@ -14,9 +14,13 @@ public class CameraEffect : MonoBehaviour {
 		instance.transform.localPosition += kick;
 	}
 
+	// The shake comes off before the camera is placed each frame and goes back on after.
 	void Update () {
-		Vector3 settled = Vector3.Lerp(offset, Vector3.zero, Time.deltaTime * 10f);
-		transform.localPosition += settled - offset;
-		offset = settled;
+		transform.localPosition -= offset;
+		offset = Vector3.Lerp(offset, Vector3.zero, Time.deltaTime * 10f);
+	}
+
+	void LateUpdate () {
+		transform.localPosition += offset;
 	}
 }

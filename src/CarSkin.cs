@@ -1,5 +1,7 @@
 using System;
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public class CarSkin : MonoBehaviour {
 	[Serializable]
@@ -16,6 +18,14 @@ public class CarSkin : MonoBehaviour {
 	public GameObject[] tempGO;
 	public Transform body;
 	public float defaultClearance;
+
+	// The own car shows its stored skin in the race; LerpCar skins the other players' cars.
+	void Start () {
+		if (GetComponent<PhotonView>().isMine && SceneManager.GetActiveScene().buildIndex != 1) {
+			selectedSkin = ObscuredPrefs.GetInt("selectedSkin" + obscuredSelectedSkin);
+			SetSkin();
+		}
+	}
 
 	public void SetSkin () {
 		foreach (GameObject element in skins[selectedSkin].objectsToEnable) {

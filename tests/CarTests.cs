@@ -136,9 +136,12 @@ public class CarTests : IDisposable
 	{
 		Join(0);
 		Go();
-		Stream(new Vector3(0f, 0f, 201f), Vector3.zero);
+		// Measured from the chase camera, 6 m behind the own car.
+		me.transform.position = new Vector3(0f, 0.5f, 300f);
+		Engine.Frame();
+		Stream(new Vector3(0f, 0f, 80f), Vector3.zero);
 		Assert.All(rival.GetComponentsInChildren<Wheel>(), w => Assert.True(w.disablePhysics));
-		Stream(new Vector3(0f, 0f, 199f), Vector3.zero);
+		Stream(new Vector3(5f, 0f, 300f), Vector3.zero);
 		Assert.All(rival.GetComponentsInChildren<Wheel>(), w => Assert.False(w.disablePhysics));
 	}
 
@@ -211,13 +214,14 @@ public class CarTests : IDisposable
 		me.UpdateHP(-30);
 		Assert.Equal(Time.time, CarnageView.instance.lastDamageTime);
 		Assert.Equal(new object[] { 70 }, Sent("SetCoins").args);
+		float z = Camera.main.transform.localPosition.z;
 		me.photonView.DeliverRPC(s.remote, "MakeMinigunDamage", new Vector3(0.5f, 0f, 0f));
 		Assert.Equal(65, me.currentPathObj);
 		Assert.Equal(s.remote, CarnageView.instance.lastDamage);
 		Assert.Equal((s.remote, (object)5), (Sent("AddPoints").target, Sent("AddPoints").args[0]));
 		Assert.True(UnityEngine.Object.FindObjectOfType<AutoDestroy>().GetComponent<AudioSource>().isPlaying);
 		Assert.Equal(6, me.bulletSparks.GetComponent<ParticleSystem>().particleCount);
-		Assert.Equal(-0.04f, Camera.main.transform.localPosition.z, 4);
+		Assert.Equal(z - 0.04f, Camera.main.transform.localPosition.z, 4);
 
 		rival.MakeMinigunDamage(Vector3.zero);
 		Assert.Equal(95, rival.currentPathObj);
@@ -279,11 +283,13 @@ public class CarTests : IDisposable
 	public void J18_SkinChange()
 	{
 		Join(0, new Hashtable { { "plate", "A1" }, { "region", "77" } });
+		ObscuredPrefs.SetInt("selectedSkin0", 1);
 		Go();
-		me.SetNewSkin(1);
+		Assert.True(Look(me, 1).activeSelf && !Look(me, 0).activeSelf);
+		me.SetNewSkin(0);
 		Assert.Equal(PhotonTargets.AllBuffered, Sent("SetNewSkinRPC").targets);
-		Assert.False(Look(me, 0).activeSelf);
-		Assert.True(Look(me, 1).activeSelf);
+		Assert.False(Look(me, 1).activeSelf);
+		Assert.True(Look(me, 0).activeSelf);
 		rival.photonView.DeliverRPC(s.remote, "SetNewSkinRPC", 0);
 		Assert.False(Look(rival, 1).activeSelf);
 		Assert.True(Look(rival, 0).activeSelf);

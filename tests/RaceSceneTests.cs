@@ -89,6 +89,10 @@ public class RaceSceneTests
 		Engine.Frame();
 		Assert.Equal("90 " + L("GameSpeed"), s.ui.speedLabel.text);
 		Assert.Equal(6f + 36f / 14f, CarCameras.instance.distance, 3);
+		Transform cam = CarCameras.instance.transform;
+		Vector3 back = car.transform.position - cam.position;
+		Assert.Equal(CarCameras.instance.distance, Vector3.Dot(back, car.transform.forward), 3);
+		Assert.True(back.y < 0f && Vector3.Angle(cam.forward, back) < 0.1f);
 		Assert.True(sp.speeding);
 		car.GetComponent<WheelCarController>().reverse = true;
 		rb.velocity = car.transform.forward * -4f;

@@ -93,6 +93,11 @@ namespace UnityEngine
 					Call(i.behaviour, i.method);
 				}
 			}
+			foreach (MonoBehaviour b in Running(true)) {
+				if (IsRunning(b)) {
+					Call(b, "LateUpdate");
+				}
+			}
 			foreach (Component c in doomed) {
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
