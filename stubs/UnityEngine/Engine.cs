@@ -103,7 +103,7 @@ namespace UnityEngine
 				c.gameObject.components.Remove(c);
 			}
 			doomed.Clear();
-			all.RemoveAll(c => c.destroyed);
+			all.RemoveAll(c => c.destroyed || c.gameObject.asset);
 			FrameEnded?.Invoke();
 		}
 
