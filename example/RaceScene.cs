@@ -134,6 +134,7 @@ public class RaceScene
 
 		GameObject body = Child(car, "body", new Vector3(0f, 0.3f, 0f));
 		body.tag = "carBody";
+		body.layer = LayerMask.NameToLayer("Player");
 		BoxCollider bodyCollider = Add<BoxCollider>(body);
 		Add<ColliderDetector>(body);
 		skin.body = body.transform;

@@ -123,7 +123,7 @@ public class CarTests : IDisposable
 	{
 		Join(0);
 		Go();
-		Stream(new Vector3(0f, 0.5f, 3f), new Vector3(0f, 0f, 10f));
+		Stream(new Vector3(2.5f, 0.5f, 3f), new Vector3(0f, 0f, 10f));
 		Assert.InRange(rival.transform.position.z, 0.2f, 1f);
 		Stream(new Vector3(4f, 0.5f, 30f), Vector3.zero);
 		Assert.Equal(new Vector3(4f, 0.5f, 30f), rival.transform.position);

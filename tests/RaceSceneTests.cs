@@ -226,6 +226,13 @@ public class RaceSceneTests
 		sp.ThrowSpikes();
 		sp.ThrowSpikes();
 		Assert.Equal(("1", 180f), (Items.blockCount.text, (float)Items.timeWaitBlock));
+		// A spot that the first block covers in part is refused; a free one is not.
+		car.transform.position += car.transform.forward * 0.6f;
+		sp.ThrowSpikes();
+		Assert.Equal(1, (int)Items.blocksCount);
+		car.transform.position += car.transform.forward;
+		sp.ThrowSpikes();
+		Assert.Equal(0, (int)Items.blocksCount);
 
 		Go(5, garage: () => P("VAZ_2106_0puncturecd", 5));
 		Rival();

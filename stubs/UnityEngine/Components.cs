@@ -165,20 +165,37 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		static IEnumerable<Vector3> Colliders(int layerMask)
+		// Each collider as a box in the world: its centre, its half size and its rotation.
+		static IEnumerable<(Vector3 center, Vector3 half, Quaternion rotation)> Boxes(int layerMask)
 		{
-			return Engine.Live().OfType<Collider>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0).Select(c => c.transform.position);
+			foreach (Collider c in Engine.Live().OfType<Collider>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0)) {
+				BoxCollider box = c as BoxCollider;
+				Vector3 scale = c.transform.lossyScale;
+				Vector3 center = box == null ? Vector3.zero : Vector3.Scale(box.center, scale);
+				Vector3 size = box == null ? Vector3.zero : Vector3.Scale(box.size, scale);
+				yield return (c.transform.position + c.transform.rotation * center, size * 0.5f, c.transform.rotation);
+			}
 		}
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
 		{
-			return Colliders(layerMask).Any(p => Vector3.Distance(p, position) <= radius);
+			return Boxes(layerMask).Any(b => {
+				Vector3 l = Quaternion.Inverse(b.rotation) * (position - b.center);
+				Vector3 near = new Vector3(Mathf.Clamp(l.x, -b.half.x, b.half.x), Mathf.Clamp(l.y, -b.half.y, b.half.y), Mathf.Clamp(l.z, -b.half.z, b.half.z));
+				return Vector3.Distance(l, near) <= radius;
+			});
 		}
 
+		// Two boxes overlap unless one of their face directions separates them: close to the engine's test.
 		public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
 		{
-			return Colliders(layerMask).Select(p => Quaternion.Inverse(orientation) * (p - center))
-				.Any(l => Math.Abs(l.x) <= halfExtents.x && Math.Abs(l.y) <= halfExtents.y && Math.Abs(l.z) <= halfExtents.z);
+			return Boxes(layerMask).Any(b => new[] { orientation, b.rotation }.SelectMany(r => new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward })
+				.All(axis => Math.Abs(Vector3.Dot(b.center - center, axis)) <= Extent(axis, halfExtents, orientation) + Extent(axis, b.half, b.rotation)));
+		}
+
+		static float Extent(Vector3 axis, Vector3 half, Quaternion rotation)
+		{
+			return Math.Abs(Vector3.Dot(rotation * Vector3.right, axis)) * half.x + Math.Abs(Vector3.Dot(rotation * Vector3.up, axis)) * half.y + Math.Abs(Vector3.Dot(rotation * Vector3.forward, axis)) * half.z;
 		}
 	}
 

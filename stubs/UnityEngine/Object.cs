@@ -332,6 +332,7 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
+		public Vector3 lossyScale { get { return Vector3.Scale(parentTransform == null ? Vector3.one : parentTransform.lossyScale, localScale); } }
 
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
