@@ -49,6 +49,16 @@ namespace UnityEngine
 			return Live().OfType<MonoBehaviour>().Where(b => b.enabled && b.awoken && b.started == started).ToList();
 		}
 
+		// Sends one step of the frame to every started behaviour that is still running when its turn comes.
+		static void CallRunning(string message)
+		{
+			foreach (MonoBehaviour b in Running(true)) {
+				if (IsRunning(b)) {
+					Call(b, message);
+				}
+			}
+		}
+
 		static bool IsRunning(MonoBehaviour b)
 		{
 			return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.asset;
@@ -70,19 +80,11 @@ namespace UnityEngine
 					Call(b, "Start");
 				}
 			}
-			foreach (MonoBehaviour b in Running(true)) {
-				if (IsRunning(b)) {
-					Call(b, "FixedUpdate");
-				}
-			}
+			CallRunning("FixedUpdate");
 			foreach (Rigidbody r in Live().OfType<Rigidbody>()) {
 				r.transform.position += r.velocity * Time.fixedDeltaTime;
 			}
-			foreach (MonoBehaviour b in Running(true)) {
-				if (IsRunning(b)) {
-					Call(b, "Update");
-				}
-			}
+			CallRunning("Update");
 			foreach (Invocation i in invokes.Where(i => i.due <= Time.time).ToList()) {
 				if (i.rate > 0f) {
 					i.due += i.rate;
@@ -93,11 +95,7 @@ namespace UnityEngine
 					Call(i.behaviour, i.method);
 				}
 			}
-			foreach (MonoBehaviour b in Running(true)) {
-				if (IsRunning(b)) {
-					Call(b, "LateUpdate");
-				}
-			}
+			CallRunning("LateUpdate");
 			foreach (Component c in doomed) {
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
