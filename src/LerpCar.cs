@@ -741,8 +741,9 @@ public class LerpCar : Photon.MonoBehaviour
 
 	public bool PoliceSiren ()
 	{
-		photonView.RPC ("PoliceSiren", PhotonTargets.AllBuffered, !policeSirenOn);
-		return !policeSirenOn;
+		bool sirenOn = !policeSirenOn;
+		photonView.RPC ("PoliceSiren", PhotonTargets.AllBuffered, sirenOn);
+		return sirenOn;
 	}
 
 	public void SetGhost (bool ig)
