@@ -6,11 +6,16 @@ using UnityEngine;
 public class SocialLogin : UnityEngine.MonoBehaviour
 {
 	/// <summary>
-	/// This keeps a single persistent instance across scene loads, and the static points at the
-	/// newest one.
+	/// This keeps a single persistent instance across scene loads; a copy that comes with the
+	/// scene loaded again removes itself.
 	/// </summary>
 	private void Awake()
 	{
+		if (SocialLogin.instance != null && SocialLogin.instance != this)
+		{
+			global::UnityEngine.Object.Destroy(this.gameObject);
+			return;
+		}
 		SocialLogin.instance = this;
 		global::UnityEngine.Object.DontDestroyOnLoad(this);
 	}

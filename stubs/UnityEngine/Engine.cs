@@ -23,8 +23,12 @@ namespace UnityEngine
 			public float rate;
 		}
 
+		// A fresh start of the player: nothing made before it is left.
 		public static void Reset()
 		{
+			foreach (Component c in all) {
+				c.destroyed = c.gameObject.destroyed = true;
+			}
 			all.Clear();
 			invokes.Clear();
 			doomed.Clear();
