@@ -1,4 +1,4 @@
-// The car's jobs (J12-J18) and the mode views, run in the race scene with a rival's car beside the local one.
+// The car and the mode views, run in the race scene with a rival's car beside the local one.
 using System;
 using System.Collections;
 using System.Linq;

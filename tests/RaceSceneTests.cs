@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The race scene's jobs (J1 to J11), run through CarSpawner in the scene the example builds.
+// The race scene, run through CarSpawner in the scene the example builds.
 public class RaceSceneTests
 {
 	RaceScene s;
