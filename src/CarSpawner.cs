@@ -119,7 +119,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 		
 		// Spawning and per-frame logic wait until the client has fully joined the room, since room
 		// properties are read below.
-		if (PhotonNetwork.connectionStateDetailed != global::ClientState.Joined) {
+		if (PhotonNetwork.connectionStateDetailed != ClientState.Joined) {
 			return;	
 		}
 		

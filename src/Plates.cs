@@ -1,14 +1,14 @@
 using UnityEngine;
 
-public class Plates : UnityEngine.MonoBehaviour
+public class Plates : MonoBehaviour
 {
-	public UnityEngine.GameObject plateF;
+	public GameObject plateF;
 
-	public UnityEngine.GameObject plateFReg;
+	public GameObject plateFReg;
 
-	public UnityEngine.GameObject plateR;
+	public GameObject plateR;
 
-	public UnityEngine.GameObject plateRReg;
+	public GameObject plateRReg;
 
 	/// <summary>
 	/// Each plate pair is filled only when both its number and region objects are assigned, so a

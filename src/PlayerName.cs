@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PlayerName : UnityEngine.MonoBehaviour
+public class PlayerName : MonoBehaviour
 {
 	public string playerName;
 

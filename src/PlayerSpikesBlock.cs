@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PlayerSpikesBlock : UnityEngine.MonoBehaviour
+public class PlayerSpikesBlock : MonoBehaviour
 {
 	public void Init()
 	{
@@ -79,14 +79,14 @@ public class PlayerSpikesBlock : UnityEngine.MonoBehaviour
 			num = (this.blockCooldown - this.timeWaitBlock) / this.blockCooldown;
 		}
 		// With no pending wait, the fill stays 0.
-		this.background.fillAmount = UnityEngine.Mathf.Clamp01(num);
+		this.background.fillAmount = Mathf.Clamp01(num);
 	}
 
-	public UnityEngine.GameObject button;
+	public GameObject button;
 
-	public UnityEngine.GameObject spriteBlock;
+	public GameObject spriteBlock;
 
-	public UnityEngine.GameObject spriteSpikes;
+	public GameObject spriteSpikes;
 
 	public UISprite background;
 

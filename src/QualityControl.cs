@@ -3,9 +3,9 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 
-public class QualityControl : UnityEngine.MonoBehaviour
+public class QualityControl : MonoBehaviour
 {
-	public UnityEngine.GameObject[] light;
+	public GameObject[] light;
 
 	public int colorLow;
 
@@ -19,11 +19,11 @@ public class QualityControl : UnityEngine.MonoBehaviour
 
 	public QualityControl.Mats[] high;
 
-	public UnityEngine.GameObject[] lowGO;
+	public GameObject[] lowGO;
 
-	public UnityEngine.GameObject[] goodGO;
+	public GameObject[] goodGO;
 
-	public UnityEngine.GameObject[] highGO;
+	public GameObject[] highGO;
 
 	public MotionBlur blur;
 
@@ -46,7 +46,7 @@ public class QualityControl : UnityEngine.MonoBehaviour
 		{
 			cullDistances[30] = 300f * this.distLow;
 			cullDistances[31] = 70f;
-			foreach (UnityEngine.GameObject lowObject in this.lowGO)
+			foreach (GameObject lowObject in this.lowGO)
 			{
 				lowObject.SetActive(true);
 			}
@@ -55,7 +55,7 @@ public class QualityControl : UnityEngine.MonoBehaviour
 		{
 			cullDistances[30] = 500f * this.distGood;
 			cullDistances[31] = 80f;
-			foreach (UnityEngine.GameObject goodObject in this.goodGO)
+			foreach (GameObject goodObject in this.goodGO)
 			{
 				goodObject.SetActive(true);
 			}
@@ -64,14 +64,14 @@ public class QualityControl : UnityEngine.MonoBehaviour
 		{
 			cullDistances[30] = 800f * this.distHigh;
 			cullDistances[31] = 100f;
-			foreach (UnityEngine.GameObject highObject in this.highGO)
+			foreach (GameObject highObject in this.highGO)
 			{
 				highObject.SetActive(true);
 			}
 		}
 		// Unity only applies layerCullDistances when the whole array is assigned, so editing the
 		// elements of the camera's array in place would have no effect.
-		UnityEngine.Camera.main.layerCullDistances = cullDistances;
+		Camera.main.layerCullDistances = cullDistances;
 	}
 
 	public void UpdateQuality()
@@ -79,23 +79,23 @@ public class QualityControl : UnityEngine.MonoBehaviour
 		int antiAliasingLevel = ObscuredPrefs.GetInt("aa", 0);
 		// The stored level is an exponent: 1 gives 2x, 2 gives 4x, 3 gives 8x multisampling, and 0
 		// turns it off.
-		UnityEngine.QualitySettings.antiAliasing = (antiAliasingLevel == 0) ? 0 : (int)UnityEngine.Mathf.Pow(2f, (float)antiAliasingLevel);
+		QualitySettings.antiAliasing = (antiAliasingLevel == 0) ? 0 : (int)Mathf.Pow(2f, (float)antiAliasingLevel);
 		// Quality levels are 0 for low, 1 for good, and any other value for high. Missing prefs
 		// default to good.
 		this.qualityLevel = ObscuredPrefs.GetInt("quality", 1);
 		if (this.qualityLevel == 0)
 		{
-			foreach (UnityEngine.GameObject lightObject in this.light)
+			foreach (GameObject lightObject in this.light)
 			{
 				lightObject.SetActive(false);
 			}
 			// The grey levels are divided by 256, so a value of 256 gives full white ambient
 			// light.
-			UnityEngine.RenderSettings.ambientLight = new UnityEngine.Color(this.colorLow / 256f, this.colorLow / 256f, this.colorLow / 256f, 1f);
+			RenderSettings.ambientLight = new Color(this.colorLow / 256f, this.colorLow / 256f, this.colorLow / 256f, 1f);
 			foreach (QualityControl.Mats mats in this.low)
 			{
 				// Shader.Find returns null for a name that is not included in the build.
-				mats.material.shader = UnityEngine.Shader.Find(mats.shader);
+				mats.material.shader = Shader.Find(mats.shader);
 				if (mats.textureDiffuse != null)
 				{
 					mats.material.mainTexture = mats.textureDiffuse;
@@ -123,10 +123,10 @@ public class QualityControl : UnityEngine.MonoBehaviour
 					this.light[i].SetActive(false);
 				}
 			}
-			UnityEngine.RenderSettings.ambientLight = new UnityEngine.Color(this.colorGood / 256f, this.colorGood / 256f, this.colorGood / 256f, 1f);
+			RenderSettings.ambientLight = new Color(this.colorGood / 256f, this.colorGood / 256f, this.colorGood / 256f, 1f);
 			foreach (QualityControl.Mats mats in this.good)
 			{
-				mats.material.shader = UnityEngine.Shader.Find(mats.shader);
+				mats.material.shader = Shader.Find(mats.shader);
 				if (mats.textureDiffuse != null)
 				{
 					mats.material.mainTexture = mats.textureDiffuse;
@@ -140,14 +140,14 @@ public class QualityControl : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			foreach (UnityEngine.GameObject lightObject in this.light)
+			foreach (GameObject lightObject in this.light)
 			{
 				lightObject.SetActive(true);
 			}
-			UnityEngine.RenderSettings.ambientLight = new UnityEngine.Color(this.colorHigh / 256f, this.colorHigh / 256f, this.colorHigh / 256f, 1f);
+			RenderSettings.ambientLight = new Color(this.colorHigh / 256f, this.colorHigh / 256f, this.colorHigh / 256f, 1f);
 			foreach (QualityControl.Mats mats in this.high)
 			{
-				mats.material.shader = UnityEngine.Shader.Find(mats.shader);
+				mats.material.shader = Shader.Find(mats.shader);
 				if (mats.textureDiffuse != null)
 				{
 					mats.material.mainTexture = mats.textureDiffuse;
@@ -170,12 +170,12 @@ public class QualityControl : UnityEngine.MonoBehaviour
 	[Serializable]
 	public class Mats
 	{
-		public UnityEngine.Material material;
+		public Material material;
 
 		public string shader;
 
-		public UnityEngine.Texture textureDiffuse;
+		public Texture textureDiffuse;
 
-		public UnityEngine.Texture textureMetallic;
+		public Texture textureMetallic;
 	}
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class RoomName : UnityEngine.MonoBehaviour
+public class RoomName : MonoBehaviour
 {
 	/// <summary>
 	/// Holds room data for a list entry; roomMode is the value matched against the room's "mode"

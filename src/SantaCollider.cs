@@ -1,12 +1,12 @@
 using UnityEngine;
 
-public class SantaCollider : UnityEngine.MonoBehaviour
+public class SantaCollider : MonoBehaviour
 {
 	private bool collided;
 
 	public SantaView santaView;
 
-	private void OnTriggerEnter(UnityEngine.Collider other)
+	private void OnTriggerEnter(Collider other)
 	{
 		// The flag makes sure a single car triggers only one catch. Only the local player's own
 		// car counts, so each pickup is claimed once per client.

@@ -13,10 +13,10 @@ public class SantaView : Photon.MonoBehaviour
 		// A scene without a spawn group turns this object off completely.
 		if (!this.spawnGroup)
 		{
-			base.enabled = false;
+			enabled = false;
 			return;
 		}
-		List<UnityEngine.Transform> list = new List<UnityEngine.Transform>(this.spawnGroup.GetComponentsInChildren<UnityEngine.Transform>());
+		List<Transform> list = new List<Transform>(this.spawnGroup.GetComponentsInChildren<Transform>());
 		// GetComponentsInChildren includes the group's own transform first. Removing it leaves
 		// only the child spawn points.
 		list.RemoveAt(0);
@@ -26,7 +26,7 @@ public class SantaView : Photon.MonoBehaviour
 	private void Start()
 	{
 		// The 10-second delay gives the room time to settle before the master asks the backend.
-		base.Invoke("AskSanta", 10f);
+		Invoke("AskSanta", 10f);
 	}
 
 	private void AskSanta()
@@ -55,7 +55,7 @@ public class SantaView : Photon.MonoBehaviour
 					}
 				}, delegate(PlayFabError error)
 				{
-					UnityEngine.Debug.Log(error.ErrorMessage);
+					Debug.Log(error.ErrorMessage);
 				}, null, null);
 			}
 		}
@@ -82,7 +82,7 @@ public class SantaView : Photon.MonoBehaviour
 				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gemcount", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("gemcount", 0) + 1);
 			}, delegate(PlayFabError error)
 			{
-				UnityEngine.Debug.Log(error.ErrorMessage);
+				Debug.Log(error.ErrorMessage);
 			}, null, null);
 		}
 		GoogleAnalyticsV4.instance.LogEvent(new EventHitBuilder().SetEventCategory("Event").SetEventAction("Santa").SetEventLabel("Catch"));
@@ -98,8 +98,8 @@ public class SantaView : Photon.MonoBehaviour
 	public void SpawnSanta(int pos)
 	{
 		this.santaSpawned = true;
-		base.transform.position = this.spawns[pos].position;
-		base.transform.rotation = this.spawns[pos].rotation;
+		transform.position = this.spawns[pos].position;
+		transform.rotation = this.spawns[pos].rotation;
 		this.santa.SetActive(true);
 		this.animation.Play();
 		this.sound.clip = this.santaDropSound;
@@ -116,7 +116,7 @@ public class SantaView : Photon.MonoBehaviour
 
 	private void Update()
 	{
-		this.time += UnityEngine.Time.deltaTime;
+		this.time += Time.deltaTime;
 		// A timeSpawn of 0 means no drop has been scheduled.
 		if (this.timeSpawn == 0)
 		{
@@ -139,19 +139,19 @@ public class SantaView : Photon.MonoBehaviour
 
 	private bool santaSpawned;
 
-	public UnityEngine.GameObject santa;
+	public GameObject santa;
 
-	public UnityEngine.Animation animation;
+	public Animation animation;
 
-	public UnityEngine.Transform spawnGroup;
+	public Transform spawnGroup;
 
-	public UnityEngine.AudioClip santaDropSound;
+	public AudioClip santaDropSound;
 
-	public UnityEngine.AudioClip santaCatchSound;
+	public AudioClip santaCatchSound;
 
-	public UnityEngine.AudioSource sound;
+	public AudioSource sound;
 
-	private UnityEngine.Transform[] spawns;
+	private Transform[] spawns;
 
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt timeSpawn = 0;
 

@@ -3,7 +3,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 
-public class SocialLogin : UnityEngine.MonoBehaviour
+public class SocialLogin : MonoBehaviour
 {
 	/// <summary>
 	/// This keeps a single persistent instance across scene loads; a copy that comes with the
@@ -13,11 +13,11 @@ public class SocialLogin : UnityEngine.MonoBehaviour
 	{
 		if (SocialLogin.instance != null && SocialLogin.instance != this)
 		{
-			global::UnityEngine.Object.Destroy(this.gameObject);
+			Destroy(this.gameObject);
 			return;
 		}
 		SocialLogin.instance = this;
-		global::UnityEngine.Object.DontDestroyOnLoad(this);
+		DontDestroyOnLoad(this);
 	}
 
 	private void Start()
@@ -35,28 +35,28 @@ public class SocialLogin : UnityEngine.MonoBehaviour
 
 	public void GoogleSignIn()
 	{
-		UnityEngine.Social.localUser.Authenticate(delegate(bool success)
+		Social.localUser.Authenticate(delegate(bool success)
 		{
 			if (success)
 			{
-				UnityEngine.Debug.Log("Auth was a success! " + UnityEngine.Social.localUser.id);
-				this.debug = "Auth was a success! " + UnityEngine.Social.localUser.id;
+				Debug.Log("Auth was a success! " + Social.localUser.id);
+				this.debug = "Auth was a success! " + Social.localUser.id;
 				try
 				{
 					this.AuthCode = PlayGamesPlatform.Instance.GetServerAuthCode();
 					this.debug = this.debug + "\nAuthCode received";
-					UnityEngine.Debug.Log("AuthCode received");
+					Debug.Log("AuthCode received");
 				}
 				catch (Exception ex)
 				{
-					UnityEngine.Debug.Log("Error Getting Id Token: " + ex.Message);
+					Debug.Log("Error Getting Id Token: " + ex.Message);
 					this.debug = this.debug + "\nError Getting Id Token: " + ex.Message;
 				}
 			}
 			else
 			{
 				this.AuthFalse = true;
-				global::UnityEngine.MonoBehaviour.print("Auth False");
+				print("Auth False");
 				this.debug += "Auth False";
 			}
 		});
@@ -65,16 +65,16 @@ public class SocialLogin : UnityEngine.MonoBehaviour
 	public void GameCenterSignIn()
 	{
 		// This only appends to the debug text and does not set AuthFalse on failure.
-		UnityEngine.Social.localUser.Authenticate(delegate(bool success)
+		Social.localUser.Authenticate(delegate(bool success)
 		{
 			if (success)
 			{
-				UnityEngine.Debug.Log("Auth was a success! " + UnityEngine.Social.localUser.id);
-				this.debug = this.debug + "Auth was a success! " + UnityEngine.Social.localUser.id;
+				Debug.Log("Auth was a success! " + Social.localUser.id);
+				this.debug = this.debug + "Auth was a success! " + Social.localUser.id;
 			}
 			else
 			{
-				global::UnityEngine.MonoBehaviour.print("Auth False");
+				print("Auth False");
 				this.debug += "Auth False";
 			}
 		});

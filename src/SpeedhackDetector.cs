@@ -4,7 +4,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 
-public class SpeedhackDetector : UnityEngine.MonoBehaviour
+public class SpeedhackDetector : MonoBehaviour
 {
 	/// <summary>
 	/// Every connection change clears the samples so the time gap is never measured across a
@@ -68,8 +68,8 @@ public class SpeedhackDetector : UnityEngine.MonoBehaviour
 		this.last_time_photon = PhotonNetwork.time;
 		// This requests a fresh server timestamp so the next reading is up to date.
 		PhotonNetwork.FetchServerTimestamp();
-		this.dif = UnityEngine.Time.realtimeSinceStartup - this.last_time_on_device;
-		this.last_time_on_device = UnityEngine.Time.realtimeSinceStartup;
+		this.dif = Time.realtimeSinceStartup - this.last_time_on_device;
+		this.last_time_on_device = Time.realtimeSinceStartup;
 		if (this.dif != 0f)
 		{
 			if (this.dif_photon > 0.0)
@@ -91,7 +91,7 @@ public class SpeedhackDetector : UnityEngine.MonoBehaviour
 						{
 						}, delegate(PlayFabError error)
 						{
-							UnityEngine.Debug.Log(error.ErrorMessage);
+							Debug.Log(error.ErrorMessage);
 						}, null, null);
 					}
 					// The player is disconnected whether or not the report could be sent.
@@ -117,17 +117,17 @@ public class SpeedhackDetector : UnityEngine.MonoBehaviour
 				{
 				}, delegate(PlayFabError error)
 				{
-					UnityEngine.Debug.Log(error.ErrorMessage);
+					Debug.Log(error.ErrorMessage);
 				}, null, null);
 			}
 			// The short delay gives the report request time to go out before the app quits.
-			base.Invoke("Quit", 0.5f);
+			Invoke("Quit", 0.5f);
 		}
 	}
 
 	private void Quit()
 	{
-		UnityEngine.Application.Quit();
+		Application.Quit();
 	}
 
 	private void Awake()
@@ -137,8 +137,8 @@ public class SpeedhackDetector : UnityEngine.MonoBehaviour
 
 	private void Start()
 	{
-		global::UnityEngine.Object.DontDestroyOnLoad(this);
-		base.InvokeRepeating("CheckTiming", 1f, 10f);
+		DontDestroyOnLoad(this);
+		InvokeRepeating("CheckTiming", 1f, 10f);
 	}
 
 	public static SpeedhackDetector instance;

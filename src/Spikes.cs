@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class Spikes : UnityEngine.MonoBehaviour
+public class Spikes : MonoBehaviour
 {
 	/// <summary>
 	/// Unused spikes remove themselves after 5 seconds.
@@ -10,21 +10,21 @@ public class Spikes : UnityEngine.MonoBehaviour
 
 	private void Update()
 	{
-		this.destructTimer -= UnityEngine.Time.deltaTime;
+		this.destructTimer -= Time.deltaTime;
 		if (this.destructTimer <= 0f)
 		{
-			global::UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
-	private void OnTriggerEnter(UnityEngine.Collider other)
+	private void OnTriggerEnter(Collider other)
 	{
 		// Only the local player's non-cop car reacts. Each owner punctures its own tyres, and the
 		// spikes are used up on that first hit.
 		if (other.tag == "carBody" && other.GetComponentInParent<PhotonView>() != null && other.GetComponentInParent<PhotonView>().isMine && !other.GetComponentInParent<LerpCar>().isCop)
 		{
 			other.GetComponentInParent<LerpCar>().TirePuncture();
-			global::UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 }

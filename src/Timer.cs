@@ -1,16 +1,16 @@
 using UnityEngine;
 
-public class Timer : UnityEngine.MonoBehaviour
+public class Timer : MonoBehaviour
 {
 	private void Update()
 	{
 		if (this.myTimer > 0f)
 		{
-			this.myTimer = UnityEngine.Mathf.Max(this.myTimer - UnityEngine.Time.deltaTime, 0f);
+			this.myTimer = Mathf.Max(this.myTimer - Time.deltaTime, 0f);
 			// This splits the remaining time into minutes and seconds. For example, 75.4 displays
 			// as 1:15.
-			int num = UnityEngine.Mathf.FloorToInt(this.myTimer / 60f);
-			int num2 = UnityEngine.Mathf.FloorToInt(this.myTimer - (float)(num * 60));
+			int num = Mathf.FloorToInt(this.myTimer / 60f);
+			int num2 = Mathf.FloorToInt(this.myTimer - (float)(num * 60));
 			string text = string.Format("{0:0}:{1:00}", num, num2);
 			this.myLabel.text = text;
 		}
@@ -25,14 +25,14 @@ public class Timer : UnityEngine.MonoBehaviour
 	{
 		// At start, pointTime is added on top of the inspector value, so the defaults give 35 s.
 		this.myTimer += this.pointTime;
-		UnityEngine.Debug.Log("+ 15 sec");
+		Debug.Log("+ 15 sec");
 	}
 
-	public UnityEngine.GameObject point;
+	public GameObject point;
 
 	public UILabel myLabel;
 
-	public UnityEngine.GameObject Menu;
+	public GameObject Menu;
 
 	public float myTimer = 20f;
 
