@@ -34,7 +34,7 @@ public class LerpCar : Photon.MonoBehaviour
 	int upravlenie = 0;
 
 	public float timeWithCrown = 0f;
-	public ObscuredTypes.ObscuredFloat timeWaitCrown = 0f;
+	public ObscuredFloat timeWaitCrown = 0f;
 	public int currentPathObj = 0;
 	public int currentLap = 0;
 
@@ -112,7 +112,7 @@ public class LerpCar : Photon.MonoBehaviour
 	public float lastFlameContact;
 	private float puncturecd = 20f;
 	[HideInInspector]
-	public ObscuredTypes.ObscuredFloat blockpower = 0.7f;
+	public ObscuredFloat blockpower = 0.7f;
 	[HideInInspector]
 	public byte clanLevel = 1;
 	

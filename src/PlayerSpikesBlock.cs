@@ -1,3 +1,4 @@
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
 public class PlayerSpikesBlock : MonoBehaviour
@@ -92,21 +93,21 @@ public class PlayerSpikesBlock : MonoBehaviour
 
 	public UILabel blockCount;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat spikesCooldown;
+	public ObscuredFloat spikesCooldown;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat blockCooldown;
+	public ObscuredFloat blockCooldown;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat timeWaitSpikes;
+	public ObscuredFloat timeWaitSpikes;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat timeWaitBlock;
+	public ObscuredFloat timeWaitBlock;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredBool speedMore5;
+	public ObscuredBool speedMore5;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt spikesMax = 0;
+	public ObscuredInt spikesMax = 0;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt blocksMax = 0;
+	public ObscuredInt blocksMax = 0;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt spikesCount = 0;
+	public ObscuredInt spikesCount = 0;
 
-	public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt blocksCount = 0;
+	public ObscuredInt blocksCount = 0;
 }

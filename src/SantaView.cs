@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
 using PlayFab;
 using PlayFab.ClientModels;
 using SimpleJSON;
@@ -79,7 +80,7 @@ public class SantaView : Photon.MonoBehaviour
 			PlayFabClientAPI.ExecuteCloudScript(executeCloudScriptRequest, delegate(ExecuteCloudScriptResult result)
 			{
 				// The local gem count is only incremented after the backend confirms the reward.
-				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gemcount", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("gemcount", 0) + 1);
+				ObscuredPrefs.SetInt("gemcount", ObscuredPrefs.GetInt("gemcount", 0) + 1);
 			}, delegate(PlayFabError error)
 			{
 				Debug.Log(error.ErrorMessage);
@@ -153,7 +154,7 @@ public class SantaView : Photon.MonoBehaviour
 
 	private Transform[] spawns;
 
-	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt timeSpawn = 0;
+	private ObscuredInt timeSpawn = 0;
 
-	private CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat time = 0f;
+	private ObscuredFloat time = 0f;
 }
