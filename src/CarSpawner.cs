@@ -51,10 +51,10 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 	};
 	
 	[HideInInspector]
-	public ObscuredInt speed = (ObscuredInt)0;
+	public ObscuredInt speed = 0;
 	public int speedLimit = 90;
 	[HideInInspector]
-	public ObscuredBool finished = (ObscuredBool)false;
+	public ObscuredBool finished = false;
 	public Collider colliderToCheck;
 	[HideInInspector]
 	public GameObject clone;
@@ -94,7 +94,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 		// The message queue stays paused until the scene is ready. Photon keeps incoming events
 		// queued instead of dropping them.
 		PhotonNetwork.isMessageQueueRunning = false;
-		selectedCar = (ObscuredInt)ObscuredPrefs.GetInt("selectedCar");
+		selectedCar = ObscuredPrefs.GetInt("selectedCar");
 		vkapi = VkApi.VkApiInstance;
 		if (((int)PhotonNetwork.room.customProperties["map"]) == 6) {
 			respTime = 8f;
@@ -201,12 +201,12 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			
 			// Upgrade values are stored per car and skin, under a key built from the skin prefix,
 			// the selected skin index and a suffix.
-			UIObject.instance.playerSpikesBlock.blocksMax = (ObscuredInt)ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "blockmax");
+			UIObject.instance.playerSpikesBlock.blocksMax = ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "blockmax");
 			// Cooldowns shrink by a tenth per upgrade level: level 3 gives 120 - 36 = 84 seconds
 			// for spikes and 180 - 54 = 126 for blocks. Level 10 reaches zero and higher levels go
 			// negative.
-			UIObject.instance.playerSpikesBlock.spikesCooldown = (ObscuredFloat)(float)(120 - 12 * ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "spikescd"));
-			UIObject.instance.playerSpikesBlock.blockCooldown = (ObscuredFloat)(float)(180 - 18 * ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "blockcd"));
+			UIObject.instance.playerSpikesBlock.spikesCooldown = 120 - 12 * ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "spikescd");
+			UIObject.instance.playerSpikesBlock.blockCooldown = 180 - 18 * ObscuredPrefs.GetInt(clone.GetComponent<CarSkin>().obscuredSkinPrefix + ObscuredPrefs.GetInt("selectedSkin" + clone.GetComponent<CarSkin>().obscuredSelectedSkin) + "blockcd");
 			UIObject.instance.playerSpikesBlock.Init();
 			
 			// Drift mode starts by toggling TCS and ESP once, so the assist state flips from the
@@ -225,20 +225,20 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 		if(((int)PhotonNetwork.room.customProperties["mode"]) == 5 && clone.GetComponent<LerpCar>().isCop){
 			// Speed exactly 5 matches neither branch, so the panel keeps its last state and does
 			// not flicker at that speed.
-			if(((int)speed) > 5 && !(bool)UIObject.instance.playerSpikesBlock.speedMore5){
+			if(speed > 5 && !UIObject.instance.playerSpikesBlock.speedMore5){
 				UIObject.instance.playerSpikesBlock.speedMore5 = true;
 				UIObject.instance.playerSpikesBlock.Show();
-			}else if(((int)speed) < 5 && ((bool)UIObject.instance.playerSpikesBlock.speedMore5)){
+			}else if(speed < 5 && UIObject.instance.playerSpikesBlock.speedMore5){
 				UIObject.instance.playerSpikesBlock.speedMore5 = false;
 				UIObject.instance.playerSpikesBlock.Show();
 			}
 			
 			// Only one spike is held at a time; a new one is given when none are left and the wait
 			// has run out.
-			if(((int)UIObject.instance.playerSpikesBlock.spikesCount) == 0 && ((float)UIObject.instance.playerSpikesBlock.timeWaitSpikes) <= 0f){
+			if(UIObject.instance.playerSpikesBlock.spikesCount == 0 && UIObject.instance.playerSpikesBlock.timeWaitSpikes <= 0f){
 				UIObject.instance.playerSpikesBlock.spikesCount += 1;
 				UIObject.instance.playerSpikesBlock.Show();
-			}else if(((float)UIObject.instance.playerSpikesBlock.timeWaitSpikes) > 0f){
+			}else if(UIObject.instance.playerSpikesBlock.timeWaitSpikes > 0f){
 				UIObject.instance.playerSpikesBlock.timeWaitSpikes -= Time.deltaTime;
 				UIObject.instance.playerSpikesBlock.UpdateFill();
 			}
@@ -246,16 +246,16 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			// Block refill: once the wait reaches zero the full stock is restored. While it runs
 			// down, one block comes back each time the remaining wait drops to a multiple of
 			// blockCooldown, since each used block added one cooldown.
-			if(((int)UIObject.instance.playerSpikesBlock.blocksMax) > 0 && ((float)UIObject.instance.playerSpikesBlock.timeWaitBlock) <= 0f){
+			if(UIObject.instance.playerSpikesBlock.blocksMax > 0 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= 0f){
 				UIObject.instance.playerSpikesBlock.blocksCount = UIObject.instance.playerSpikesBlock.blocksMax;
 				UIObject.instance.playerSpikesBlock.Show();
-			}else if(((int)UIObject.instance.playerSpikesBlock.blocksMax)-((int)UIObject.instance.playerSpikesBlock.blocksCount) == 2 && ((float)UIObject.instance.playerSpikesBlock.timeWaitBlock) <= (float)UIObject.instance.playerSpikesBlock.blockCooldown){
+			}else if(UIObject.instance.playerSpikesBlock.blocksMax-UIObject.instance.playerSpikesBlock.blocksCount == 2 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown){
 				UIObject.instance.playerSpikesBlock.blocksCount += 1;
 				UIObject.instance.playerSpikesBlock.Show();
-			}else if(((int)UIObject.instance.playerSpikesBlock.blocksMax)-((int)UIObject.instance.playerSpikesBlock.blocksCount) == 3 && ((float)UIObject.instance.playerSpikesBlock.timeWaitBlock) <= (float)UIObject.instance.playerSpikesBlock.blockCooldown*2){
+			}else if(UIObject.instance.playerSpikesBlock.blocksMax-UIObject.instance.playerSpikesBlock.blocksCount == 3 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown*2){
 				UIObject.instance.playerSpikesBlock.blocksCount += 1;
 				UIObject.instance.playerSpikesBlock.Show();
-			}else if(((float)UIObject.instance.playerSpikesBlock.timeWaitBlock) > 0f){
+			}else if(UIObject.instance.playerSpikesBlock.timeWaitBlock > 0f){
 				UIObject.instance.playerSpikesBlock.timeWaitBlock -= Time.deltaTime;
 				UIObject.instance.playerSpikesBlock.UpdateFill();
 			}
@@ -407,10 +407,10 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			}
 			
 			// Speeding is only flagged in mode 5 with all wheels down, so jumps do not count.
-			if(PhotonNetwork.inRoom && ((int)PhotonNetwork.room.customProperties["mode"]) == 5 && ((int)speed) >= speedLimit && allwheelsdown){
-				speeding = (ObscuredBool)true;
+			if(PhotonNetwork.inRoom && ((int)PhotonNetwork.room.customProperties["mode"]) == 5 && speed >= speedLimit && allwheelsdown){
+				speeding = true;
 			}else{
-				speeding = (ObscuredBool)false;
+				speeding = false;
 			}
 			
 			float totalRotation = Mathf.Abs(rotationX) + Mathf.Abs(rotationZ);
@@ -439,7 +439,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			// In mode 2 the crown holder is never flip-recovered by the timer, though falling
 			// below fallBelow still moves it.
 			if(time > respTime){
-				if(!(((int)PhotonNetwork.room.customProperties["mode"]) == 2 && (bool)clone.GetComponent<LerpCar>().myCrown.activeSelf)){
+				if(!(((int)PhotonNetwork.room.customProperties["mode"]) == 2 && clone.GetComponent<LerpCar>().myCrown.activeSelf)){
 					Respawn();
 				}
 			}
@@ -455,7 +455,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			}
 			CheckBug();
 		}else{
-			speed = (ObscuredInt)0;
+			speed = 0;
 		}
 	}
 
@@ -655,8 +655,8 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 		
 		// Above 5 speed units the button drops spikes; at lower speed it places a block behind the
 		// car, so one control serves both.
-		if(((int)speed) > 5){
-			if(((int)UIObject.instance.playerSpikesBlock.spikesCount) == 0){
+		if(speed > 5){
+			if(UIObject.instance.playerSpikesBlock.spikesCount == 0){
 				return;
 			}
 			clone.GetComponent<LerpCar>().ThrowSpikes();
@@ -666,7 +666,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			UIObject.instance.playerSpikesBlock.spikesCount -= 1;
 			UIObject.instance.playerSpikesBlock.Show();
 		}else{
-			if(((int)UIObject.instance.playerSpikesBlock.blocksCount) == 0){
+			if(UIObject.instance.playerSpikesBlock.blocksCount == 0){
 				return;
 			}
 		
@@ -966,7 +966,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 	public void ExitGame(){
 		if(PlayFab.PlayFabClientAPI.IsClientLoggedIn()){
 			// Distance is sent as an integer, after the scale-up by 100.
-			int dist = (int)((float)totalDistance * 100);
+			int dist = (int)(totalDistance * 100);
 			var request = new ExecuteCloudScriptRequest {
 				FunctionName = "StatUpdate",
 				FunctionParameter = new {
@@ -989,7 +989,7 @@ public class CarSpawner : MonoBehaviour, IInterstitialAdListener {
 			// Leaving a running bomb game while holding the bomb raises a counter that sets the
 			// cooldown: 30 seconds per exit, e.g. 90 seconds after the third. The counter's reset
 			// time is set a day ahead.
-			if(PhotonNetwork.inRoom && ((int)PhotonNetwork.room.customProperties["mode"]) == 3 && (PhotonNetwork.player == BombView.instance.bombOwner) && !((bool)BombView.instance.ended)){
+			if(PhotonNetwork.inRoom && ((int)PhotonNetwork.room.customProperties["mode"]) == 3 && (PhotonNetwork.player == BombView.instance.bombOwner) && !BombView.instance.ended){
 				ObscuredPrefs.SetInt("exitmode3", ObscuredPrefs.GetInt("exitmode3") + 1);
 				ObscuredPrefs.SetLong("cooldownmode3", DateTime.Now.AddSeconds(30 * ObscuredPrefs.GetInt("exitmode3")).ToBinary());
 				ObscuredPrefs.SetLong("resetmode3", DateTime.Now.AddDays(1).ToBinary());

@@ -291,7 +291,7 @@ public class LerpCar : Photon.MonoBehaviour
 			}
 		}
 
-		upravlenie = (int)ObscuredPrefs.GetInt("upravlenie", 1);
+		upravlenie = ObscuredPrefs.GetInt("upravlenie", 1);
 		GetComponent<CarDynamics>().skidmarks = FindObjectOfType<Skidmarks>();
 		if ((bool)photonView.owner.customProperties["turbo"]) {
 			flamePS = ((GameObject)Instantiate (Resources.Load ("Game/Flame"), flame.position, flame.rotation, flame)).GetComponent<ParticleSystem> ();
@@ -331,7 +331,7 @@ public class LerpCar : Photon.MonoBehaviour
 
 	private void Update ()
 	{
-		if ((float)timeWaitCrown > 0f) {
+		if (timeWaitCrown > 0f) {
 			timeWaitCrown -= Time.deltaTime;
 		}
 		if (tireRuncture && timeWaitCrown <= 0f) {
@@ -471,7 +471,7 @@ public class LerpCar : Photon.MonoBehaviour
 
 	public void ThrowBlock ()
 	{
-		GameObject obstacle = PhotonNetwork.Instantiate ("Block", transform.localPosition - transform.forward * 3.5f, transform.rotation, 0);
+		PhotonNetwork.Instantiate ("Block", transform.localPosition - transform.forward * 3.5f, transform.rotation, 0);
 	}
 
 	public void TirePuncture ()

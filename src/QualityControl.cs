@@ -13,11 +13,11 @@ public class QualityControl : MonoBehaviour
 
 	public int colorHigh;
 
-	public QualityControl.Mats[] low;
+	public Mats[] low;
 
-	public QualityControl.Mats[] good;
+	public Mats[] good;
 
-	public QualityControl.Mats[] high;
+	public Mats[] high;
 
 	public GameObject[] lowGO;
 
@@ -79,7 +79,7 @@ public class QualityControl : MonoBehaviour
 		int antiAliasingLevel = ObscuredPrefs.GetInt("aa", 0);
 		// The stored level is an exponent: 1 gives 2x, 2 gives 4x, 3 gives 8x multisampling, and 0
 		// turns it off.
-		QualitySettings.antiAliasing = (antiAliasingLevel == 0) ? 0 : (int)Mathf.Pow(2f, (float)antiAliasingLevel);
+		QualitySettings.antiAliasing = (antiAliasingLevel == 0) ? 0 : (int)Mathf.Pow(2f, antiAliasingLevel);
 		// Quality levels are 0 for low, 1 for good, and any other value for high. Missing prefs
 		// default to good.
 		this.qualityLevel = ObscuredPrefs.GetInt("quality", 1);
@@ -92,7 +92,7 @@ public class QualityControl : MonoBehaviour
 			// The grey levels are divided by 256, so a value of 256 gives full white ambient
 			// light.
 			RenderSettings.ambientLight = new Color(this.colorLow / 256f, this.colorLow / 256f, this.colorLow / 256f, 1f);
-			foreach (QualityControl.Mats mats in this.low)
+			foreach (Mats mats in this.low)
 			{
 				// Shader.Find returns null for a name that is not included in the build.
 				mats.material.shader = Shader.Find(mats.shader);
@@ -124,7 +124,7 @@ public class QualityControl : MonoBehaviour
 				}
 			}
 			RenderSettings.ambientLight = new Color(this.colorGood / 256f, this.colorGood / 256f, this.colorGood / 256f, 1f);
-			foreach (QualityControl.Mats mats in this.good)
+			foreach (Mats mats in this.good)
 			{
 				mats.material.shader = Shader.Find(mats.shader);
 				if (mats.textureDiffuse != null)
@@ -145,7 +145,7 @@ public class QualityControl : MonoBehaviour
 				lightObject.SetActive(true);
 			}
 			RenderSettings.ambientLight = new Color(this.colorHigh / 256f, this.colorHigh / 256f, this.colorHigh / 256f, 1f);
-			foreach (QualityControl.Mats mats in this.high)
+			foreach (Mats mats in this.high)
 			{
 				mats.material.shader = Shader.Find(mats.shader);
 				if (mats.textureDiffuse != null)

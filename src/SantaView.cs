@@ -49,10 +49,7 @@ public class SantaView : Photon.MonoBehaviour
 						// The drop is scheduled 60–179 seconds after this object started. The
 						// master sends the time to the other clients.
 						this.timeSpawn = UnityEngine.Random.Range(60, 180);
-						this.photonView.RPC("SetTimeSanta", PhotonTargets.Others, new object[]
-						{
-							(int)this.timeSpawn
-						});
+						this.photonView.RPC("SetTimeSanta", PhotonTargets.Others, (int)this.timeSpawn);
 					}
 				}, delegate(PlayFabError error)
 				{
@@ -70,7 +67,7 @@ public class SantaView : Photon.MonoBehaviour
 		this.sound.clip = this.santaCatchSound;
 		this.sound.Play();
 		// Other clients hide the pickup, but only the catcher asks the backend for the reward.
-		this.photonView.RPC("CatchSanta", PhotonTargets.Others, new object[0]);
+		this.photonView.RPC("CatchSanta", PhotonTargets.Others);
 		if (PlayFabClientAPI.IsClientLoggedIn())
 		{
 			ExecuteCloudScriptRequest executeCloudScriptRequest = new ExecuteCloudScriptRequest
@@ -128,10 +125,7 @@ public class SantaView : Photon.MonoBehaviour
 			this.santaSpawned = true;
 			// Sending via the server means the master also receives SpawnSanta, so every client
 			// places the pickup at the same index.
-			this.photonView.RPC("SpawnSanta", PhotonTargets.AllViaServer, new object[]
-			{
-				UnityEngine.Random.Range(0, this.spawns.Length)
-			});
+			this.photonView.RPC("SpawnSanta", PhotonTargets.AllViaServer, UnityEngine.Random.Range(0, this.spawns.Length));
 			GoogleAnalyticsV4.instance.LogEvent(new EventHitBuilder().SetEventCategory("Event").SetEventAction("Santa").SetEventLabel("Spawn"));
 		}
 	}

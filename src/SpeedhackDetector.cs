@@ -76,7 +76,7 @@ public class SpeedhackDetector : MonoBehaviour
 			{
 				// The accepted ratio is 0.91–1.25. For example, 13 s of server time against 10 s
 				// on the device gives 1.3, which disconnects the player.
-				if (this.dif_photon / (double)this.dif > 1.25 || this.dif_photon / (double)this.dif < 0.91000002622604370)
+				if (this.dif_photon / this.dif > 1.25 || this.dif_photon / this.dif < 0.91f)
 				{
 					if (PlayFabClientAPI.IsClientLoggedIn())
 					{
