@@ -31,7 +31,7 @@ public class LerpCar : Photon.MonoBehaviour
 	PhotonCarConroller photonCarController;
 	CarSkin carSkin;
 
-	int upravlenie = 0;
+	int controlType = 0;
 
 	public float timeWithCrown = 0f;
 	public ObscuredFloat timeWaitCrown = 0f;
@@ -89,7 +89,7 @@ public class LerpCar : Photon.MonoBehaviour
 	[HideInInspector]
 	public Vector3 lastVelocity;
 
-	private double tt;
+	private double lastTimestamp;
 	private float timeDif;
 	
 	private Vector3 pos;
@@ -291,7 +291,7 @@ public class LerpCar : Photon.MonoBehaviour
 			}
 		}
 
-		upravlenie = ObscuredPrefs.GetInt("upravlenie", 1);
+		controlType = ObscuredPrefs.GetInt("upravlenie", 1);
 		GetComponent<CarDynamics>().skidmarks = FindObjectOfType<Skidmarks>();
 		if ((bool)photonView.owner.customProperties["turbo"]) {
 			flamePS = ((GameObject)Instantiate (Resources.Load ("Game/Flame"), flame.position, flame.rotation, flame)).GetComponent<ParticleSystem> ();
@@ -498,12 +498,12 @@ public class LerpCar : Photon.MonoBehaviour
 
 			angVel = _rigidbody.angularVelocity;
 
-			if (upravlenie == 1) {
+			if (controlType == 1) {
 				throttleInput = GetComponent<MobileArrowCarController>().throttleInput;
 				brakeInput = GetComponent<MobileArrowCarController>().brakeInput;
 				steerInput = GetComponent<MobileArrowCarController>().steerInput;
 				handbrakeInput = GetComponent<MobileArrowCarController>().handbrakeInput;
-			} else if (upravlenie == 0) {
+			} else if (controlType == 0) {
 				throttleInput = GetComponent<MobileCarController>().throttleInput;
 				brakeInput = GetComponent<MobileCarController>().brakeInput;
 				steerInput = GetComponent<MobileCarController>().steerInput;
@@ -530,8 +530,8 @@ public class LerpCar : Photon.MonoBehaviour
 		{
 			try
 			{
-				timeDif = (float) (info.timestamp - tt);
-				tt = info.timestamp;
+				timeDif = (float) (info.timestamp - lastTimestamp);
+				lastTimestamp = info.timestamp;
 				
 				pos = Vector3.zero;
 				rot = Vector3.zero;

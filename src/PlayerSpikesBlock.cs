@@ -58,29 +58,29 @@ public class PlayerSpikesBlock : MonoBehaviour
 	/// </summary>
 	public void UpdateFill()
 	{
-		float num = 0f;
+		float fill = 0f;
 		if (this.speedMore5)
 		{
 			if (this.timeWaitSpikes > 0f)
 			{
 				// Spikes use a single cooldown: with cooldown 8 and a wait of 2, the fill is 0.75.
-				num = (this.spikesCooldown - this.timeWaitSpikes) / this.spikesCooldown;
+				fill = (this.spikesCooldown - this.timeWaitSpikes) / this.spikesCooldown;
 			}
 		}
 		else if (this.timeWaitBlock > this.blockCooldown * 2f)
 		{
-			num = (this.blockCooldown * 3f - this.timeWaitBlock) / this.blockCooldown;
+			fill = (this.blockCooldown * 3f - this.timeWaitBlock) / this.blockCooldown;
 		}
 		else if (this.timeWaitBlock > this.blockCooldown)
 		{
-			num = (this.blockCooldown * 2f - this.timeWaitBlock) / this.blockCooldown;
+			fill = (this.blockCooldown * 2f - this.timeWaitBlock) / this.blockCooldown;
 		}
 		else if (this.timeWaitBlock > 0f)
 		{
-			num = (this.blockCooldown - this.timeWaitBlock) / this.blockCooldown;
+			fill = (this.blockCooldown - this.timeWaitBlock) / this.blockCooldown;
 		}
 		// With no pending wait, the fill stays 0.
-		this.background.fillAmount = Mathf.Clamp01(num);
+		this.background.fillAmount = Mathf.Clamp01(fill);
 	}
 
 	public GameObject button;

@@ -9,10 +9,9 @@ public class Timer : MonoBehaviour
 			this.myTimer = Mathf.Max(this.myTimer - Time.deltaTime, 0f);
 			// This splits the remaining time into minutes and seconds. For example, 75.4 displays
 			// as 1:15.
-			int num = Mathf.FloorToInt(this.myTimer / 60f);
-			int num2 = Mathf.FloorToInt(this.myTimer - (float)(num * 60));
-			string text = string.Format("{0:0}:{1:00}", num, num2);
-			this.myLabel.text = text;
+			int minutes = Mathf.FloorToInt(this.myTimer / 60f);
+			int seconds = Mathf.FloorToInt(this.myTimer - minutes * 60);
+			this.myLabel.text = string.Format("{0:0}:{1:00}", minutes, seconds);
 		}
 		// The menu closes once the time runs out, including when the timer starts at 0.
 		if (this.myTimer <= 0f)
